@@ -103,9 +103,7 @@ namespace Brew_Logic
             // computation happens.
             ulong timeChange = now > lastTime ? now - lastTime : 0;
 
-            // Only runs when strictly more than SampleTime has passed since the previous call.
-            // lastTime is updated on every call, not only after a computation.
-            if (Convert.ToInt64(timeChange) > SampleTime)//If the compuation has been performed within the sample time break out otherwise we go into this loop and compute the new output based off the change in temprature brought into the system by the heaters or fans
+            if (Convert.ToInt64(timeChange) >= SampleTime)//If the compuation has been performed within the sample time break out otherwise we go into this loop and compute the new output based off the change in temprature brought into the system by the heaters or fans
             {
                 double error = Setpoint - Input;
                 double dInput = (Input - lastInput);
@@ -130,9 +128,9 @@ namespace Brew_Logic
                 if (Output > outMax) { Output = outMax; }
                 else if (Output < outMin) { Output = outMin; }
 
+                lastInput = Input;
+                lastTime = now;
             }
-            lastInput = Input;
-            lastTime = now;
         }
 
 
@@ -346,9 +344,8 @@ namespace Brew_Logic
             // ReadLine splits on "\n" only, so the "\r" of a "\r\n" ending stays in the string
             // until here.
             currentTempString = currentTempString.Replace("\r", "");
-            // The set point is reread every tick, so edits apply at the next tick. The text must
-            // parse as a whole number.
-            Setpoint = Convert.ToInt32(setPointTxt.Text);
+            // The set point is reread every tick, so edits apply at the next tick.
+            Setpoint = Convert.ToDouble(setPointTxt.Text);
             Input = Convert.ToDouble(currentTempString);
             
             Compute();
@@ -361,6 +358,9 @@ namespace Brew_Logic
 
             double sliderVal = ledSlider.Value;
             double valuePercent = ((sliderVal / 255) * 100); // does mathmatics to get teh percent value
+
+            SeriesCollection[0].Values.Add(Input);
+            SeriesCollection[1].Values.Add(valuePercent);
         }
 
     }// end public win class
