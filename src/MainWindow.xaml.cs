@@ -66,9 +66,9 @@ namespace Brew_Logic
             this.DataContext = this; //this is needed 
             myport.BaudRate = 9600; //setting the baud rate, the speed at which information is transmitted, in bits/s
             myport.PortName = "COM4"; //port on the computer, on windows use device manager -> ports and then look for the arduino identification
-            // If opening fails, every later Write on the port throws.
+            // If opening fails, the user is told and nothing is written to the port.
             try { myport.Open(); }//trys to open the port
-            catch { }// if exception is throw do nothing
+            catch (Exception ex) { MessageBox.Show(ex.Message, "Brew Logic"); }// if exception is throw tell the user
         }//end constructor
 
 
@@ -276,18 +276,18 @@ namespace Brew_Logic
 
             // The slider range 0 to 255 matches the output limits set in the constructor.
             string sendTo = String.Format("<{0},{1}>", 4, ledSliderVal);
-            myport.Write(sendTo);
+            if (myport.IsOpen) myport.Write(sendTo);
         }//end ledSliderChanged
         private void btnPumpClick(object sender, RoutedEventArgs e)
         {
-            myport.Write("<1>");
+            if (myport.IsOpen) myport.Write("<1>");
             return;
 
         }//end btnPumpClick
 
         private void btnFanClick(object sender, RoutedEventArgs e)
         {
-            myport.Write("<2>");
+            if (myport.IsOpen) myport.Write("<2>");
             return;
 
         }//end btnFanClick
@@ -334,7 +334,7 @@ namespace Brew_Logic
         private void dispatcherTimer_Tick(object sender, EventArgs e)
 
         {
-            
+            if (!myport.IsOpen) return; // no board to ask when the port could not be opened
             myport.Write("<3>");
 
             // ReadLine waits for "\n" up to the port's ReadTimeout, which by default never
