@@ -66,6 +66,7 @@ namespace Brew_Logic
             this.DataContext = this; //this is needed 
             myport.BaudRate = 9600; //setting the baud rate, the speed at which information is transmitted, in bits/s
             myport.PortName = "COM4"; //port on the computer, on windows use device manager -> ports and then look for the arduino identification
+            myport.ReadTimeout = 500; // in ms, how long a tick waits for the temperature before it gives up
             // If opening fails, the user is told and nothing is written to the port.
             try { myport.Open(); }//trys to open the port
             catch (Exception ex) { MessageBox.Show(ex.Message, "Brew Logic"); }// if exception is throw tell the user
@@ -337,9 +338,11 @@ namespace Brew_Logic
             if (!myport.IsOpen) return; // no board to ask when the port could not be opened
             myport.Write("<3>");
 
-            // ReadLine waits for "\n" up to the port's ReadTimeout, which by default never
-            // expires, and it runs on the UI thread.
-            string currentTempString = myport.ReadLine();
+            // ReadLine waits for "\n" up to the port's ReadTimeout, set in the constructor, and it
+            // runs on the UI thread.
+            string currentTempString;
+            try { currentTempString = myport.ReadLine(); }
+            catch (TimeoutException) { myport.DiscardInBuffer(); return; } // no answer in time: drop any part of a line and ask again at the next tick
             currentTemp.Text = currentTempString;
             // ReadLine splits on "\n" only, so the "\r" of a "\r\n" ending stays in the string
             // until here.
