@@ -347,8 +347,9 @@ namespace Brew_Logic
             // ReadLine splits on "\n" only, so the "\r" of a "\r\n" ending stays in the string
             // until here.
             currentTempString = currentTempString.Replace("\r", "");
-            // The set point is reread every tick, so edits apply at the next tick.
-            Setpoint = Convert.ToDouble(setPointTxt.Text);
+            // The set point is reread every tick, so edits apply at the next tick. While the text
+            // is not a number, such as an empty box in the middle of an edit, the last set point stays.
+            if (double.TryParse(setPointTxt.Text, out double newSetpoint)) Setpoint = newSetpoint;
             Input = Convert.ToDouble(currentTempString);
             
             Compute();
