@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows;
@@ -276,7 +277,7 @@ namespace Brew_Logic
             double ledSliderVal = slider.Value;
 
             // The slider range 0 to 255 matches the output limits set in the constructor.
-            string sendTo = String.Format("<{0},{1}>", 4, ledSliderVal);
+            string sendTo = String.Format(CultureInfo.InvariantCulture, "<{0},{1}>", 4, ledSliderVal); // a decimal comma would split the frame
             if (myport.IsOpen) myport.Write(sendTo);
         }//end ledSliderChanged
         private void btnPumpClick(object sender, RoutedEventArgs e)
@@ -350,14 +351,14 @@ namespace Brew_Logic
             // The set point is reread every tick, so edits apply at the next tick. While the text
             // is not a number, such as an empty box in the middle of an edit, the last set point stays.
             if (double.TryParse(setPointTxt.Text, out double newSetpoint)) Setpoint = newSetpoint;
-            Input = Convert.ToDouble(currentTempString);
+            Input = Convert.ToDouble(currentTempString, CultureInfo.InvariantCulture); // the board writes a decimal point, whatever the culture of this machine
             
             Compute();
 
             // Setting the slider raises ledSliderChanged, which also sends a "<4,value>" message
             // when the value changes.
             ledSlider.Value = Output;
-            string sendTo = String.Format("<{0},{1}>", 4, Output);
+            string sendTo = String.Format(CultureInfo.InvariantCulture, "<{0},{1}>", 4, Output);
             myport.Write(sendTo);
 
             double sliderVal = ledSlider.Value;
