@@ -275,6 +275,7 @@ namespace Brew_Logic
         {
             Slider slider = sender as Slider;
             double ledSliderVal = slider.Value;
+            Output = ledSliderVal; // in manual mode the slider sets the output, which each tick sends on and Auto starts from
 
             // The slider range 0 to 255 matches the output limits set in the constructor.
             string sendTo = String.Format(CultureInfo.InvariantCulture, "<{0},{1}>", 4, ledSliderVal); // a decimal comma would split the frame
