@@ -37,7 +37,7 @@ namespace Brew_Logic
             InitializeComponent();
             this.SetOutputLimits(0, 255);
             this.SetTunings(100, 1, 1, 1);
-            this.SetMode((int)Direction.Direct);
+            this.SetMode((int)ControllerMode.Manual);
             this.SetSampleTime(1000);
 
             Setpoint = Convert.ToDouble(setPointTxt.Text);
